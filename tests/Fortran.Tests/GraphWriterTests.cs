@@ -1,0 +1,34 @@
+using System.IO;
+
+using FortranDiagram;
+using Xunit;
+
+namespace Fortran.Tests
+{
+  public class GraphWriterTests
+  {
+    [Fact]
+    public void WritesBranchesJumpsAndLoops()
+    {
+      TreeBuilder builder = TreeBuilderTests.Build(
+          "      SUBROUTINE G",
+          "      IF (A) THEN",
+          "        X = 1",
+          "      ELSE",
+          "        Y = 2",
+          "      ENDIF",
+          "    5 DO 10 I = 1, 3",
+          "   10 CONTINUE",
+          "      GOTO 5");
+      StringWriter writer = new StringWriter();
+      new GraphWriter().Write(writer, builder.Subroutines[0], "G.dot");
+      string dot = writer.ToString();
+      Assert.Contains("\t1 -> 2 [label=\"TRUE\"];", dot);
+      Assert.Contains("\t1 -> 3 [label=\"FALSE\"];", dot);
+      Assert.Contains("subgraph cluster4 {", dot);
+      Assert.Contains("\tlabel=\"I = 1, 3\";", dot);
+      // The GOTO to the DO lands on the loop's first body statement.
+      Assert.Contains("\t5 -> 5 [label=\"GOTO\"];", dot);
+    }
+  }
+}
