@@ -88,10 +88,10 @@ namespace Fortran
     private String DoReadLine()
     {
       String line = reader.ReadLine();
-      // Lines over 72 columns are only reported, never truncated. The number reported is one
-      // before the line just read, or two for a lookahead line.
+      // Lines over 72 columns are only reported, never truncated. lineNumber counts the lines
+      // consumed so far, so the line just read is the next one.
       if (line != null && line.Length > 72 && errorHandler != null)
-        errorHandler.Error(lineNumber, "Line is too long.");
+        errorHandler.Error(lineNumber + 1, "Line is too long.");
       return line;
     }
 
@@ -133,7 +133,7 @@ namespace Fortran
 
     /// <summary>
     /// Collects the leading run of letters and digits in upper case, e.g. "EndIf" gives "ENDIF".
-    /// Because blanks stop the run, "END IF" gives "END".
+    /// Blanks are not significant and are passed over, so "END IF" gives "ENDIF" too.
     /// </summary>
     private String GetFirstToken(String str)
     {
@@ -141,7 +141,7 @@ namespace Fortran
       foreach (char c in str)
         if (Char.IsLetterOrDigit(c))
           sb.Append(Char.ToUpper(c));
-        else
+        else if (c != ' ')
           break;
       return sb.ToString();
     }
@@ -226,11 +226,12 @@ namespace Fortran
         = new Regex(@"^IF *\((.+)\) *THEN$", RegexOptions.IgnoreCase);
 
     /// <summary>
-    /// The condition may not contain ')', so conditions with nested parentheses fall through to
-    /// other patterns.
+    /// The condition ends at the parenthesis that matches the one after IF; the balancing group
+    /// "open" counts the parentheses nested inside it.
     /// </summary>
     private readonly Regex IfRegex
-        = new Regex(@"^IF *\(([^)]+)\) *(.+)$", RegexOptions.IgnoreCase);
+        = new Regex(@"^IF *\(((?:[^()]|\((?<open>)|\)(?<-open>))+(?(open)(?!)))\) *(.+)$",
+            RegexOptions.IgnoreCase);
 
     private readonly Regex ElseIfRegex
         = new Regex(@"^ELSE *IF *\((.+)\) *THEN$", RegexOptions.IgnoreCase);

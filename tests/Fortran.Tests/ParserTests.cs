@@ -69,6 +69,24 @@ namespace Fortran.Tests
     }
 
     [Fact]
+    public void HandlesLongLinesBlankEndIfAndNestedConditions()
+    {
+      List<string> events = Recorder.Parse(
+          "      PROGRAM MAIN",
+          "      IF (X .GT. 0) THEN",
+          "      END IF",
+          "      IF (ABS(X) .LT. 1.0) GOTO 10",
+          "      IF (X .GT. 0) CALL F(Y(1))",
+          "      CALL G(1, 2,",
+          "     1       3)",
+          "      X = " + new String('1', 70));
+      Assert.Equal(new string[] {"Program MAIN", "If X .GT. 0", "EndIf",
+          "If ABS(X) .LT. 1.0", "Goto 10", "EndIf", "If X .GT. 0", "Unknown CALL F(Y(1))", "EndIf",
+          "8: Line is too long.", "Unknown CALL G(1, 2,       3)", "Unknown X = " + new String('1', 70)},
+          events);
+    }
+
+    [Fact]
     public void ReportsInvalidLabelWithItsLineNumber()
     {
       List<string> events = Recorder.Parse(
