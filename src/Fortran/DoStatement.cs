@@ -1,7 +1,8 @@
 namespace Fortran
 {
   /// <summary>
-  /// A loop statement whose body is its own block. The body ends where the builder sees a CONTINUE.
+  /// A loop statement whose body is its own block. The body ends where the builder sees a CONTINUE
+  /// with the loop's end label.
   /// </summary>
   public class DoStatement : Statement, IBlockContainer
   {

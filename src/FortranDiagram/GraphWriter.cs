@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 
 using Fortran;
 
@@ -75,8 +76,9 @@ namespace FortranDiagram
           Statement statement = statements[index];
           if (index != nodeStartIndex)
             writer.Write("|");
+          // Braces, angle brackets and bars are record syntax, so they are escaped in the text.
           writer.Write("<{0}> {1} ", GetID(statement),
-              statement.ToString().Replace('"', '\''));
+              Regex.Replace(statement.ToString().Replace('"', '\''), @"[{}<>|]", @"\$&"));
         }
         writer.WriteLine("}\"];");
         writer.WriteLine();
@@ -134,12 +136,14 @@ namespace FortranDiagram
         linkLabel = "GOTO";
       Statement target = statement.Target;
       // Follows chains of GOTOs, and steps into a loop's first body statement, because a loop gets
-      // a cluster rather than a node.
+      // a cluster rather than a node. A GOTO met twice ends a cycle, which becomes the target.
+      List<GotoStatement> followed = new List<GotoStatement>();
       while (true)
       {
         GotoStatement gotoStatement = target as GotoStatement;
-        if (gotoStatement != null)
+        if (gotoStatement != null && !followed.Contains(gotoStatement))
         {
+          followed.Add(gotoStatement);
           target = gotoStatement.Target;
           continue;
         }
@@ -148,15 +152,20 @@ namespace FortranDiagram
           break;
         target = doStatement.Block.Statements[0];
       }
-      int id = GetID(target);
-      foreach (int prevID in prevIDs)
-        links.Add(new Link(prevID, id, linkLabel));
+      // An unresolved GOTO has no target, so it gets no link.
+      if (target != null)
+      {
+        int id = GetID(target);
+        foreach (int prevID in prevIDs)
+          links.Add(new Link(prevID, id, linkLabel));
+      }
       prevIDs.Clear();
       linkLabel = null;
     }
 
     public void Visit(IfStatement statement)
     {
+      EndNode();
       EndNodeIfLabeled(statement);
       // The IF itself becomes a node of its own, and both branches link from it.
       Write(statementIndex);

@@ -37,9 +37,9 @@ namespace FortranDiagram
         string pngArg = "\"" + (sub.Name + ".png").Replace("\"", "\\\"") + "\"";
         ProcessStartInfo info = new ProcessStartInfo("dot", "-Tpng " + dotArg + " -o " + pngArg);
         info.UseShellExecute = false;
-        Process P = Process.Start(info);
         // Renders one routine at a time, waiting for each image before the next.
-        P.WaitForExit();
+        using (Process P = Process.Start(info))
+          P.WaitForExit();
       }
     }
   }

@@ -7,7 +7,7 @@ namespace FortranDiagram
 {
   /// <summary>
   /// Pairs an owner with the block currently being filled, so an IF can switch from its true block
-  /// to its else block.
+  /// to its else block. A DO also keeps the label of the statement that ends it; others keep zero.
   /// </summary>
   internal struct BlockContainer
   {
@@ -19,6 +19,7 @@ namespace FortranDiagram
 
     public IBlockContainer container;
     public Block block;
+    public int endLabel;
   }
 
   internal class ErrorHandler : IErrorHandler
@@ -160,20 +161,29 @@ namespace FortranDiagram
     {
       DoStatement statement = new DoStatement(label, control);
       blocks.Peek().block.Add(statement);
-      blocks.Push(new BlockContainer(statement, statement.Block));
+      BlockContainer container = new BlockContainer(statement, statement.Block);
+      container.endLabel = endLabel;
+      blocks.Push(container);
       if (label != 0)
         labels.Add(label, statement);
     }
 
     public void Continue()
     {
-      // The CONTINUE is stored inside the loop body before the loop is closed. Any CONTINUE closes
-      // the innermost DO; the end label is never compared.
+      // The CONTINUE is stored inside the loop body before the loop is closed. A CONTINUE closes
+      // the innermost DOs whose end label it carries; any other, such as a jump target, is a plain
+      // statement. One that ends an outer DO while an inner block is still open is an error.
       AddStatement("CONTINUE");
-      if (blocks.Peek().container is DoStatement)
-        blocks.Pop();
-      else
-        ReportError("Unexpected CONTINUE.");
+      if (label != 0 && blocks.Peek().endLabel == label)
+        while (blocks.Peek().endLabel == label)
+          blocks.Pop();
+      else if (label != 0)
+        foreach (BlockContainer container in blocks)
+          if (container.endLabel == label)
+          {
+            ReportError("Unexpected CONTINUE.");
+            break;
+          }
     }
 
     public void Goto(int targetLabel)

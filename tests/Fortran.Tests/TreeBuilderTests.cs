@@ -6,6 +6,11 @@ using Xunit;
 
 namespace Fortran.Tests
 {
+  /// <summary>
+  /// Shares a collection with GraphWriterTests, which also writes errors, so that one test's capture
+  /// of standard error never takes another's lines.
+  /// </summary>
+  [Collection("Console.Error")]
   public class TreeBuilderTests
   {
     /// <summary>
@@ -47,6 +52,26 @@ namespace Fortran.Tests
     }
 
     [Fact]
+    public void ClosesLoopsOnlyAtTheirEndLabel()
+    {
+      TreeBuilder builder = Build(
+          "      SUBROUTINE L",
+          "      DO 20 I = 1, 2",
+          "      DO 20 J = 1, 2",
+          "        IF (A) GOTO 10",
+          "        X = 1",
+          "   10   CONTINUE",
+          "        Y = 2",
+          "   20 CONTINUE",
+          "      Z = 3");
+      Block block = Assert.Single(builder.Subroutines).Block;
+      Assert.Equal("Z = 3", block.Statements[1].ToString());
+      DoStatement outer = Assert.IsType<DoStatement>(block.Statements[0]);
+      DoStatement inner = Assert.IsType<DoStatement>(Assert.Single(outer.Block.Statements));
+      Assert.Equal(5, inner.Block.Statements.Count);
+    }
+
+    [Fact]
     public void ReportsStructureMistakesWithLineNumbers()
     {
       TextWriter error = Console.Error;
@@ -64,6 +89,9 @@ namespace Fortran.Tests
             "      ENDIF",
             "      ENDIF",
             "      CONTINUE",
+            "      DO 10 I = 1, 2",
+            "      IF (A) THEN",
+            "   10 CONTINUE",
             "      GOTO 99",
             "      SUBROUTINE Q");
       }
@@ -72,8 +100,8 @@ namespace Fortran.Tests
         Console.SetError(error);
       }
       Assert.Equal(new string[] {"2: ELSE without matching IF.", "5: Duplicate ELSE.",
-          "6: ELSEIF after ELSE.", "8: ENDIF without matching IF.", "9: Unexpected CONTINUE.",
-          "11: Unresolved GOTO.", ""}, captured.ToString().Split(Environment.NewLine));
+          "6: ELSEIF after ELSE.", "8: ENDIF without matching IF.", "12: Unexpected CONTINUE.",
+          "14: Unresolved GOTO.", ""}, captured.ToString().Split(Environment.NewLine));
     }
   }
 }
