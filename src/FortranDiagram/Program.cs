@@ -38,8 +38,8 @@ namespace FortranDiagram
         ProcessStartInfo info = new ProcessStartInfo("dot", "-Tpng " + dotArg + " -o " + pngArg);
         info.UseShellExecute = false;
         // Renders one routine at a time, waiting for each image before the next.
-        using (Process P = Process.Start(info))
-          P.WaitForExit();
+        using (Process process = Process.Start(info))
+          process.WaitForExit();
       }
     }
   }
