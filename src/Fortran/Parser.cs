@@ -199,14 +199,14 @@ namespace Fortran
         else if ((m = ReadRegex.Match(str)).Success)
         {
           String readSpec = m.Groups[1].Value;
-          // Zero means the specifier is absent, the same value as NullLabel.
-          int errLabel = 0;
+          // NullLabel means the specifier is absent.
+          int errLabel = NullLabel;
           if ((m = ReadErrRegex.Match(readSpec)).Success)
             errLabel = Int32.Parse(m.Groups[1].Value);
-          int endLabel = 0;
+          int endLabel = NullLabel;
           if ((m = ReadEndRegex.Match(readSpec)).Success)
             endLabel = Int32.Parse(m.Groups[1].Value);
-          int eorLabel = 0;
+          int eorLabel = NullLabel;
           if ((m = ReadEorRegex.Match(readSpec)).Success)
             eorLabel = Int32.Parse(m.Groups[1].Value);
           contentHandler.Read(str, errLabel, endLabel, eorLabel);
